@@ -330,6 +330,11 @@ namespace riseandshine {
 
 
         private void VolumeEventProcessor(Object myObject, EventArgs myEventArgs) {
+            // gradual volume: one slider step a tick, up to the slider's value
+            if (gradualVolume && currGradualVolume < volumeControl.Value) {
+                currGradualVolume = Math.Min(currGradualVolume + volumeControl.TickFrequency, volumeControl.Value);
+                mainMedia.setVolume(currGradualVolume);
+            }
 		}
 
         internal void InitializeText() {
