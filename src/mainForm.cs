@@ -436,6 +436,8 @@ namespace riseandshine {
                 // disable the alarm clock
                 // stop any timer, stop the current playback, reset the current song to the first one and stop totally.
                 state.alarmEnabled = false;
+                wakeupTimer.Stop();
+                snoozeTimer.Stop();
                 lblAlarmEnabled.Text = rm.GetString("lblAlarmEnabled_no", culture);
                 btnTest.Enabled = true;
                 btnSnooze.Enabled = false;
