@@ -649,6 +649,7 @@ namespace riseandshine {
 
         private void mnuShowApp_Click(object sender, EventArgs e) {
             this.Show();
+            this.taskBarIcon.Visible = false;
         }
 
         /// <summary>
