@@ -504,6 +504,7 @@ namespace riseandshine {
             mainMedia.stop();
             mainMedia.seekToStart();
             state.playingMode = false;
+            snoozeTimer.Stop();
             btnTest.Text = rm.GetString("msgStart", culture);
             // in case if the snooze button was used
             btnSnooze.Enabled = true;

@@ -292,6 +292,17 @@ public class AlarmClockTests : IDisposable {
         Assert.Equal(new[] { "stop MediaFile", "seek MediaFile to start" }, LogAfter(n));
         Assert.False(form.isPlaying());
         Assert.Equal("Start", Get<Button>("btnTest").Text);
+
+        // stopped while snoozing: the snooze doesn't resume it
+        SavedSettings.Default.wakeupTime = DateTime.Now.AddSeconds(1);
+        Start(Wav("tune", 5));
+        n = Log().Length;
+        Click("btnEnableAlarm");
+        Assert.True(WaitFor(() => LogAfter(n).Contains("play MediaFile notify"), 3000));
+        Click("btnSnooze");
+        Click("btnStopAlarm");
+        Assert.False(Get<System.Windows.Forms.Timer>("snoozeTimer").Enabled);
+        Click("btnEnableAlarm");
     }
 
     [Fact]
