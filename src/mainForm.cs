@@ -232,14 +232,13 @@ namespace riseandshine {
             // reset the timer if we are sleeping
             if (state.alarmEnabled) {
                 TimeSpan diff = wakeupTime - DateTime.Now;
-                double timeToWakeup = diff.TotalMilliseconds;
                 // Adding three days (259,200,000 ms) and then taking the remainder modulo one day
                 // (86,400,000 ms) turns the gap into the time until the next occurrence of the
                 // wake-up time of day. The stored date does not matter as long as it lies less
                 // than three days in the past. For example, a gap of -1 h gives -3,600,000 +
                 // 259,200,000 = 255,600,000, and 255,600,000 % 86,400,000 = 82,800,000, which is
                 // 23 h.
-                timeToWakeup = diff.TotalMilliseconds + 259200000;
+                double timeToWakeup = diff.TotalMilliseconds + 259200000;
                 timeToWakeup = timeToWakeup % 86400000;
                 // A remainder of exactly zero (or a negative one, when the gap is three or more
                 // days back) counts as invalid, and the user gets the future-time error.
@@ -448,11 +447,10 @@ namespace riseandshine {
                 }
             } else {
                 TimeSpan diff = wakeupTime - DateTime.Now;
-                double timeToWakeup = diff.TotalMilliseconds;
                 // This uses the same three-day shift and one-day modulo as setWakeupTime. For
                 // example, a gap of +2 h gives 7,200,000 + 259,200,000 = 266,400,000, and
                 // 266,400,000 % 86,400,000 = 7,200,000.
-                timeToWakeup = diff.TotalMilliseconds + 259200000;
+                double timeToWakeup = diff.TotalMilliseconds + 259200000;
                 timeToWakeup = timeToWakeup % 86400000;
 
                 // The alarm is never armed with an empty queue. The check runs before the timer is
