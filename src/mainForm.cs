@@ -162,9 +162,9 @@ namespace riseandshine {
             }
             
             songsToPlay.Clear();
-            string[] songLocale = settings.songsLocation.Split(',');
+            string[] songLocations = settings.songsLocation.Split(',');
 
-            foreach(string song in songLocale) {
+            foreach(string song in songLocations) {
                 // ignore any chances that song could be an empty "" or null string
                 if (song != "") {
                     songsToPlay.Enqueue(song);
@@ -200,13 +200,13 @@ namespace riseandshine {
             settings.timeMode = timeMode;
             settings.currclockmode = currclockmode;
 
-            string songLocale ="";
+            string songLocations ="";
             // Every path is followed by a comma, including the last, which matches how
             // initConfigSettings splits and filters the list.
             foreach (string song in songsToPlay) {
-                songLocale += song + ",";
+                songLocations += song + ",";
             }
-            settings.songsLocation = songLocale;
+            settings.songsLocation = songLocations;
 
             settings.appVolumeBar = volumeControl.Value;
 
